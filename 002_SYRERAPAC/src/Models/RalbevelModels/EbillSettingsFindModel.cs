@@ -1,0 +1,8 @@
+namespace SYRERA.PAC.Models.RalbevelModels
+{
+    public class EbillSettingsFindModel
+    {
+        public string CompanyId { get; set; }
+        public string TenantId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using SYRERA.AzureBlobStorage.Models;
+
+namespace SYRERA.PAC.Models.RalbevelModels
+{
+    public class PACBlobUploadModel : BlobUploadModel
+    {
+        public string Type { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using SYRERA.PAC.Interfaces;
+
+namespace SYRERA.PAC.Core
+{
+    public partial class PACMethods : IPACMethods
+    {
+    }
+}
