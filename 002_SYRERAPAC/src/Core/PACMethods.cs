@@ -1,10 +1,9 @@
 using Azure.Storage.Blobs;
 using Azure.Storage.Sas;
-using SYRERA.PAC.Configuration;
 using SYRERA.PAC.Interfaces;
-using SYRERA.PAC.Library.Common;
+using SYRERA.RalbevelApi.PAC.Models;
+using SYRERA.Core.Models;
 using SYRERA.PAC.Models;
-using SYRERA.PAC.Models.DGIModels;
 using SYRERA.PAC.Models.FEModels;
 using System;
 using System.Collections.Generic;
@@ -72,8 +71,8 @@ namespace SYRERA.PAC.Core
             ResponseDGIModel responseModel = new ResponseDGIModel();
 
             responseModel.Data = standart;
-            responseModel.Status = new ResponseModel<int, string>(200, standart.mensaje);
-            responseModel.Info = new ResponseInfoModel<DateTime, bool>(DateTime.Now, true);
+            responseModel.Status = new GenericRequestStatus<int, string>(200, standart.mensaje);
+            responseModel.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
 
             return responseModel;
         }

@@ -7,13 +7,11 @@ using System.Xml.Serialization;
 using SYRERA.PAC.Component;
 using SYRERA.PAC.Models.FEModels;
 using System.Security.Cryptography;
-using IronBarCode;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using SYRERA.PAC.Interfaces;
-using SYRERA.PAC.Models.FEModels.ESB;
 using Microsoft.ApplicationInsights;
 using System.ComponentModel.Design;
 

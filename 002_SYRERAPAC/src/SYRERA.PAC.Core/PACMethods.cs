@@ -1,25 +1,14 @@
 using SYRERA.Core.Entities;
 using SYRERA.PAC.Interfaces;
-using SYRERA.PAC.Constants;
 using SYRERA.PAC.Models.FEModels;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
 using System.Xml;
-using static SYRERA.PAC.Constants.Constants;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
-using IronBarCode;
-using SYRERA.Utilities;
-using static SYRERA.PAC.Constants.CertificateApiEndpoints;
-using SYRERA.Core.Interfaces;
-using SYRERA.PAC.Models.ConfigModels;
-using SYRERA.AzureBlobStorage.Interfaces;
-using static SYRERA.Core.Commons.HttpClientHelperV2;
-using SYRERA.PAC.Models.ReqModels.Modified;
 using System.Xml.Serialization;
-using SYRERA.PAC.Models.FEModels.FE;
 using System.Net.Http;
 
 namespace SYRERA.PAC.Core;

@@ -1,11 +1,5 @@
-using SYRERA.Infrastructure.Database;
 using SYRERA.PAC.Component;
 using SYRERA.PAC.Components;
-using SYRERA.PAC.Controllers;
-using SYRERA.PAC.Controllers.RolDigiCarcebicEncripter;
-using SYRERA.PAC.Controllers.WSAccounting;
-using SYRERA.PAC.Core.Services;
-using SYRERA.PAC.Core.Services.PACProcessTransaction;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models.FEModels;
 using Microsoft.Extensions.Configuration;
@@ -14,8 +8,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using static SYRERA.PAC.Core.PACProcess;
-using static SYRERA.PAC.Models.FEModels.FeUpdate;
 
 namespace SYRERA.PAC.Core
 {

@@ -12,7 +12,6 @@ using System.Xml.Linq;
 using SYRERA.PAC.Component;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models.FEModels;
-using IronBarCode;
 using System.Drawing.Printing;
 using System.Drawing.Imaging;
 using System.Drawing;
@@ -27,10 +26,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using Microsoft.ApplicationInsights;
 using System.Threading.Tasks;
-using SYRERA.Infrastructure.Interfaces;
 using Microsoft.ApplicationInsights.DataContracts;
-using SYRERA.PAC.Models.Responses.CuentaTHM;
-using SYRERA.Core.Modules.Cuentas.Models;
 
 namespace SYRERA.PAC.Core
 {

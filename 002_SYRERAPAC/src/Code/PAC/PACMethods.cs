@@ -1,16 +1,10 @@
-using SYRERA.AzureBlobStorage;
-using SYRERA.AzureBlobStorage.Interfaces;
-using SYRERA.Cache;
 using SYRERA.Core;
 using SYRERA.Core.Entities;
-using SYRERA.Infrastructure;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models;
 using SYRERA.PAC.Models.FEModels;
-using IronBarCode;
 using Microsoft.ApplicationInsights;
 using Microsoft.CSharp.RuntimeBinder;
-using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;

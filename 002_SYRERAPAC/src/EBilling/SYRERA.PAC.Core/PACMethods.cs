@@ -5,18 +5,12 @@ using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models.RalbevelModels;
 using SYRERA.PAC.Models.FEModels;
 using Newtonsoft.Json;
-using SYRERA.PAC.ClasesComunes.Classes;
 using System.Collections.Generic;
 using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
 using System.IdentityModel.Tokens.Jwt;
-using IronBarCode;
 using System.Drawing.Imaging;
-using static SYRERA.Caching.Constants;
-using SYRERA.AzureBlobStorage;
-using SYRERA.Catalogs.Interfaces;
 using System.Runtime.CompilerServices;
-using SYRERA.PAC.Models.FEModels.Encabezado;
 
 namespace SYRERA.PAC.Core
 {

@@ -1,14 +1,9 @@
 using Azure.Storage.Blobs;
 using Azure.Storage.Blobs.Models;
-using SYRERA.AzureBlobStorage.Interfaces;
-using SYRERA.Core.Context;
 using SYRERA.Core.Entities;
-using SYRERA.Core.Helpers;
-using SYRERA.Infrastructure.Repositories;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models;
 using SYRERA.PAC.Models.FEModels;
-using IronBarCode;
 using Microsoft.ApplicationInsights;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
@@ -25,7 +20,7 @@ using System.Xml.Serialization;
 
 namespace SYRERA.PAC.Core
 {
-    public class PACMethods : IPACMethods
+    public partial class PACMethods : IPACMethods
     {
 		public ResponseDGIModel generateResponseFormatRucBatch(EBillConsultFE consultData, List<tblElectronicEntityRuc> list, List<dynamic> response)
 		{

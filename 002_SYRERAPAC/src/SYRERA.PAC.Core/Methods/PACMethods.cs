@@ -1,7 +1,5 @@
 using SYRERA.Core.Entities;
 using SYRERA.Core.Models;
-using SYRERA.Infrastructure;
-using SYRERA.PAC.Exceptions;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models.FEModels;
 using Newtonsoft.Json;
@@ -11,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace SYRERA.PAC.Core
 {
-    public class PACMethods : IPACMethods
+    public partial class PACMethods : IPACMethods
     {
         public async Task<tblElectronicInvoice> setInvoiceStatus(ResponseDGIModel DGIresponse, string dProtAut, tblElectronicInvoice electronicInvoice)
         {

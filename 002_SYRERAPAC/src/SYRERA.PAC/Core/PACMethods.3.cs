@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Transactions;
-using IronBarCode;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SYRERA.Core;

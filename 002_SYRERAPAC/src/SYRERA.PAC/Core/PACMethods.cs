@@ -1,7 +1,6 @@
+using SYRERA.Core.Models;
 using SYRERA.PAC.Models;
-using SYRERA.PAC.Models.FCModels;
 using SYRERA.PAC.Models.FEModels;
-using SYRERA.PAC.Utils;
 using Microsoft.Extensions.Configuration;
 using System;
 using System.Collections.Generic;
@@ -27,7 +26,6 @@ using Microsoft.IdentityModel.Tokens;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Component;
 using System.Net.NetworkInformation;
-using SYRERA.AzureBlobStorage.Services;
 using System.ComponentModel.DataAnnotations;
 
 namespace SYRERA.PAC.Core

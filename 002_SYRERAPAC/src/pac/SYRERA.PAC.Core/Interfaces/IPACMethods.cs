@@ -7,6 +7,7 @@ using SYRERA.PAC.Models.FEModels;
 using SYRERA.PAC.Models.RalbevelModels;
 using System.Security.Cryptography.X509Certificates;
 using SYRERA.Core.Entities;
+using SYRERA.RalbevelApi.PAC.Models;
 
 namespace SYRERA.PAC.Interfaces
 {

@@ -1,10 +1,7 @@
-using SYRERA.PAC.Constants;
-using SYRERA.PAC.IModels;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models;
 using SYRERA.PAC.Models.FEModels;
 using SYRERA.PAC.Models.InvoiceModels;
-using SYRERA.PAC.Models.ModelsPAC;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

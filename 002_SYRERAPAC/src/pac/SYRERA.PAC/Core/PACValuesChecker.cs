@@ -1,6 +1,4 @@
 using SYRERA.PAC.Component;
-using SYRERA.PAC.IModels;
-using SYRERA.PAC.ValueErrorCatcher;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 

@@ -1,12 +1,7 @@
-using SYRERA.Core.Helpers;
 using SYRERA.Core.Models;
-using SYRERA.Infrastructure;
 using SYRERA.PAC.Component;
 using SYRERA.PAC.Interfaces;
 using SYRERA.PAC.Models.FEModels;
-using SYRERA.PAC.Models.Models;
-using SYRERA.PAC.Tools;
-using IronBarCode;
 using Newtonsoft.Json;
 using System;
 using System.Drawing.Imaging;
@@ -65,7 +60,7 @@ namespace SYRERA.PAC.Core
                 }
                 catch (Exception)
                 {
-                    objresult.Info = new _.b<DateTime, bool>(DateTime.Now, true);
+                    objresult.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
                     return objresult;
                 }
             }
@@ -130,8 +125,8 @@ namespace SYRERA.PAC.Core
                         gResRucDVModel.gResProc = gResProcModel;
                         DGIResponse.gResRucDV = gResRucDVModel;
                         objresult.Data = DGIResponse;
-                        objresult.Status = new _.a<int, string>(responseStatusCode, DGIResponse.mensaje);
-                        objresult.Info = new _.b<DateTime, bool>(DateTime.Now, true);
+                        objresult.Status = new GenericRequestStatus<int, string>(responseStatusCode, DGIResponse.mensaje);
+                        objresult.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
                     }
                     return objresult;
                 }
@@ -174,15 +169,15 @@ namespace SYRERA.PAC.Core
                         DGIResponse.xmlIn = xmlDoc;
                         DGIResponse.xmlResponse = res;
                         objresult.Data = DGIResponse;
-                        objresult.Status = new _.a<int, string>(200, DGIResponse.mensaje);
-                        objresult.Info = new _.b<DateTime, bool>(DateTime.Now, true);
+                        objresult.Status = new GenericRequestStatus<int, string>(200, DGIResponse.mensaje);
+                        objresult.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
                     }
                     return objresult;
                 }
                 catch (Exception ex)
                 {
-                    objresult.Status = new _.a<int, string>(400, ex.Message);
-                    objresult.Info = new _.b<DateTime, bool>(DateTime.Now, true);
+                    objresult.Status = new GenericRequestStatus<int, string>(400, ex.Message);
+                    objresult.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
                     return objresult;
                 }
             }
@@ -290,15 +285,15 @@ namespace SYRERA.PAC.Core
                         DGIResponse.gResProc = gResProc;
                         DGIResponse.gResRucDV = gResRucDV.dRuc!=null?gResRucDV:null;
                         objresult.Data = DGIResponse;
-                        objresult.Status = new _.a<int, string>(responseStatusCode, DGIResponse.mensaje);
-                        objresult.Info = new _.b<DateTime, bool>(DateTime.Now, true);
+                        objresult.Status = new GenericRequestStatus<int, string>(responseStatusCode, DGIResponse.mensaje);
+                        objresult.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
                     }
                     return objresult;
                 }
                 catch (Exception ex)
                 {
-                    objresult.Status = new _.a<int, string>(400, ex.Message);
-                    objresult.Info = new _.b<DateTime, bool>(DateTime.Now, true);
+                    objresult.Status = new GenericRequestStatus<int, string>(400, ex.Message);
+                    objresult.Info = new GenericRequestInfo<DateTime, bool>(DateTime.Now, true);
                     System.Diagnostics.Debug.WriteLine(ex.Message);
                     return objresult;
                 }
