@@ -324,6 +324,7 @@ namespace TorroNia
                   `fe_resp_time` varchar(20) DEFAULT '',
                   `fe_api_err_code` varchar(20) DEFAULT '',
                   `fe_api_err_decr` varchar(60) DEFAULT '',
+                  `fe_msg_info_extra` varchar(250) DEFAULT '',
                   PRIMARY KEY (`autoinc`) USING BTREE,
                   UNIQUE KEY `Master_key` (`op_id_esp`,`op_id`,`op_tipo`) USING BTREE,
                   KEY `op_fecha` (`op_fecha`) USING BTREE,
@@ -484,6 +485,7 @@ namespace TorroNia
                 .SetBasePath(Directory.GetCurrentDirectory())
                 .AddJsonFile("appsettings.json", optional: true, reloadOnChange: true)
                 .AddInMemoryCollection(oDefaultSettings!)
+                .AddEnvironmentVariables()
                 .Build();
 
             // 3) Cargar JSON (JSON de entrada)
@@ -583,7 +585,7 @@ namespace TorroNia
                 cErrLines = "";
                 await WriteLog("ERR   CODES: " + oResult.ApiErrors.Count, iShow_Debug);
                 foreach (var err in oResult.ApiErrors)
-                    cErrLines += err?.ToString();
+                    cErrLines += err?.CodRes + " ";
 
                 cApi_Err_Code = cErrLines;
                 cApi_Err_Desc = "";
