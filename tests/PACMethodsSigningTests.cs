@@ -24,5 +24,19 @@ namespace TorroNia.Tests
             Assert.NotNull(xml.Root.Element(XName.Get("Signature", "http://www.w3.org/2000/09/xmldsig#")));
             Assert.Contains("&jwt=", xml.Root.Element(Dgi + "gNoFirm").Element(Dgi + "dQRCode").Value);
         }
+
+        // L1: una factura con un campo invalido vuelve con errores gResProc y sin XML
+        [Fact]
+        public void GenerarxFe_InvalidField_ReturnsErrorsWithoutXml()
+        {
+            IPACMethods pac = new PACMethods(TestSupport.Config());
+            var invoice = TestSupport.Invoice("factura_consumidor");
+            invoice.dGen.iDoc = "11";
+
+            var response = pac.generarxFe(invoice, TestSupport.Certificate(), TestSupport.SecretJwt);
+
+            Assert.Contains(response.gResProc, e => e.dCodRes == "1510");
+            Assert.Null(response.data);
+        }
     }
 }
