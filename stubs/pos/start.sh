@@ -19,8 +19,8 @@ RUN=${RUN_DIR:-$ROOT/run}
 BIN=${TORRONIA_BIN:-$ROOT/003_part/bin/Debug/net10.0}
 PFX_PASS=${PFX_PASSWORD:-firma-pos-1234}
 JWT_SECRET=${JWT_SECRET:-secreto-jwt-del-punto-de-venta-0123456789}
-API_KEY=${RALBEVEL_API_KEY:-pos-api-key}
-SUB_KEY=${RALBEVEL_SUBSCRIPTION_KEY:-pos-subscription-key}
+API_KEY=${RALBEVEL_API_KEY:-api-key-pruebas}
+SUB_KEY=${RALBEVEL_SUBSCRIPTION_KEY:-suscripcion-pruebas}
 export RalbevelApi__BaseUrl=${RalbevelApi__BaseUrl:-http://127.0.0.1:5082}
 
 [ -f "$BIN/TorroNia.dll" ] || { echo "TorroNia no compilado: dotnet build TorroNia.slnx" >&2; exit 1; }
