@@ -66,7 +66,7 @@ namespace TorroNia.Tests
         {
             var result = await Orchestrator("suscripcion-fuera-de-servicio").ProcesarFacturaAsync(TestSupport.InvoiceJson("factura_contribuyente"));
 
-            Assert.Equal(("Contingencia automática", "02"), (result.Modo, result.TipoEmision));
+            Assert.Equal(("Contingencia automática", "02", "0000"), (result.Modo, result.TipoEmision, result.CodRes));
             Assert.Contains("503", result.ApiErrorRaw);
         }
     }

@@ -29,7 +29,7 @@ namespace TorroNia.Tests
         /// <summary>
         /// Carpeta de trabajo (rutas de Windows como nombres), INI, firma.pfx, factura, credenciales y fila de operacion_fe_par.
         /// </summary>
-        private static Run Prepare(int est, string invoice = "factura_consumidor", string apiKey = "pos-api-key", string jwt = TestSupport.SecretJwt)
+        private static Run Prepare(int est, string invoice = "factura_consumidor", string apiKey = "api-key-pruebas", string jwt = TestSupport.SecretJwt, Func<string, string> edit = null)
         {
             var run = new Run { Est = est, Dir = Directory.CreateTempSubdirectory("torronia").FullName };
             Directory.CreateDirectory(run.BinDir);
@@ -37,12 +37,12 @@ namespace TorroNia.Tests
             File.WriteAllLines(run.Ini, Array.FindAll(File.ReadAllLines(Path.Combine(StubProcess.SolutionRoot, "003_part", "data", "Config_estac.ini")),
                 l => !l.StartsWith("CHOICE_AMBIENT")));
             File.WriteAllBytes(Path.Combine(run.BinDir, "firma.pfx"), TestSupport.Certificate().Export(X509ContentType.Pfx, TestSupport.PfxPassword));
-            File.WriteAllText(Path.Combine(run.BinDir, "factura.json"), TestSupport.InvoiceJson(invoice));
+            File.WriteAllText(Path.Combine(run.BinDir, "factura.json"), (edit ?? (j => j))(TestSupport.InvoiceJson(invoice)));
 
             using var conn = new MySqlConnection(Db);
             conn.Open();
             Execute(conn, File.ReadAllText(Path.Combine(StubProcess.SolutionRoot, "003_part", "sql", "estaciones_global_conf.sql")));
-            Execute(conn, $"REPLACE INTO estaciones_global_conf VALUES ({Suc}, {est}, '{TestSupport.PfxPassword}', '{jwt}', '{apiKey}', 'pos-subscription-key')");
+            Execute(conn, $"REPLACE INTO estaciones_global_conf VALUES ({Suc}, {est}, '{TestSupport.PfxPassword}', '{jwt}', '{apiKey}', 'suscripcion-pruebas')");
             Execute(conn, $"REPLACE INTO operacion_fe_par (suc_id, e_id, op_fecha, flag_debug, op_id_esp, op_id_fin, op_tip_op, op_id_rel, file_json) " +
                           $"VALUES ({Suc}, {est}, NOW(), 1, '{9000 + est}', '{9000 + est}', 'FA', 'T-{est}', 'factura.json')");
             Execute(conn, $"DELETE FROM operacion_fe WHERE op_id_esp = {9000 + est}", ignoreErrors: true);
@@ -110,6 +110,22 @@ namespace TorroNia.Tests
             Assert.Contains("<dMotCont>", (string)row["fe_xml"]);
         }
 
+        // P4: la API rechaza la factura: se guardan sus codigos y su mensaje, sin XML
+        [Fact]
+        public void Contribuyente_ApiRejects_StoresApiCodes()
+        {
+            StubProcess.Ensure("RalbevelApiStub", 5082);
+            var run = Start(Prepare(4, "factura_contribuyente", edit: j => j.Replace("\"dVTot\": \"10.70\"", "\"dVTot\": \"99.99\"")), "http://127.0.0.1:5082");
+
+            using var conn = new MySqlConnection(Db);
+            conn.Open();
+            using var row = Row(conn, run);
+            Assert.Equal("2507", row["fe_codigo"]);
+            Assert.Contains("dVTot", (string)row["fe_mensaje"]);
+            Assert.Contains("2507", (string)row["fe_api_err_code"]);
+            Assert.Equal(DBNull.Value, row["fe_xml"]);
+        }
+
         // P5: cada guarda termina la ejecucion con su mensaje
         [Theory]
         [InlineData(11, "args", "PARAMETROS REQUERIDOS")]
@@ -121,7 +137,7 @@ namespace TorroNia.Tests
         [InlineData(17, "pfx", "firma.pfx, NO EXISTE")]
         public void Guards_EndTheRunWithTheirMessage(int est, string guard, string message)
         {
-            var run = Prepare(est, apiKey: guard == "apikey" ? "" : "pos-api-key", jwt: guard == "jwt" ? "" : TestSupport.SecretJwt);
+            var run = Prepare(est, apiKey: guard == "apikey" ? "" : "api-key-pruebas", jwt: guard == "jwt" ? "" : TestSupport.SecretJwt);
             if (guard == "ini") File.Delete(run.Ini);
             if (guard == "json") File.Delete(Path.Combine(run.BinDir, "factura.json"));
             if (guard == "pfx") File.Delete(Path.Combine(run.BinDir, "firma.pfx"));
