@@ -110,7 +110,7 @@ namespace SYRERA.PAC.Core
                 if (data.gExtra.gNotification != null &&
                     data.gExtra.gNotification.DChannels != null)
                 {
-                    var dChannels = data.gExtra.gNotification.DChannels
+                    data.gExtra.gNotification.DChannels = data.gExtra.gNotification.DChannels
                         .Where(s => !string.IsNullOrWhiteSpace(s.DChannelName))
                         .Distinct()
                         .ToList();
