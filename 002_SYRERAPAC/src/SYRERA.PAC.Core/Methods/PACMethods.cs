@@ -214,7 +214,7 @@ namespace SYRERA.PAC.Core
                 entity.CompanyId = data.gExtra.gCompanyId;
                 entity.DocumentNumber = data.dGen.dNroDF;
                 entity.EInvoiceStatus = statusNumber;
-                entity.Auth_Protocol = DGIresponse.Data?.xProtFe?.FirstOrDefault()?.rProtFe?.gInfProt?.dProtAut;
+                entity.Auth_Protocol = DGIresponse.Data?.xProtFe?.FirstOrDefault()?.rProtFe?.gInfProt?.dProtAut ?? dProtAut;
                 entity.InvoiceStatus = statusString;
 
                 switch (statusNumber)
