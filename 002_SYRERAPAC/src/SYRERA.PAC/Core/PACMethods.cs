@@ -286,7 +286,7 @@ namespace SYRERA.PAC.Core
             if (codeResponse == "0821" | codeResponse == "0822" | codeResponse == "0823" | codeResponse == "0828" | codeResponse == "0829" | codeResponse == "0830")
             {
                 rootRetQrCode.rRetConsRucDV.gResRucDV.dRuc = xml.GetElementsByTagName("dRuc")[0].ChildNodes[0].Value.ToString();
-                rootRetQrCode.rRetConsRucDV.gResRucDV.dNomb = xml.GetElementsByTagName("dRuc")[0].ChildNodes[0].Value.ToString();
+                rootRetQrCode.rRetConsRucDV.gResRucDV.dNomb = xml.GetElementsByTagName("dNomb")[0].ChildNodes[0].Value.ToString();
                 if (xml.GetElementsByTagName("dCodSegQR").Count > 0)
                 {
                     rootRetQrCode.rRetConsRucDV.gResRucDV.dCodSegQR = xml.GetElementsByTagName("dCodSegQR")[0].ChildNodes[0].Value.ToString();

@@ -412,7 +412,7 @@ namespace SYRERA.PAC.Core
                             eventElement)
                         ));
             }
-            return eventElement.ToString(SaveOptions.DisableFormatting);
+            return element.ToString(SaveOptions.DisableFormatting);
 
         }
 

@@ -278,7 +278,7 @@ namespace SYRERA.PAC.Core
                         DGIResponse.dId = xml.Root.Descendants("{" + url + "}dId").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dId").FirstOrDefault().Value : null;
                         DGIResponse.dCUFE = xml.Root.Descendants("{" + url + "}dCUFE").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dCUFE").FirstOrDefault().Value : null;
                         DGIResponse.dFecProc = xml.Root.Descendants("{" + url + "}dFecProc").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dFecProc").FirstOrDefault().Value : null;
-                        DGIResponse.dProtAut = xml.Root.Descendants("{" + url + "}dProAut").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dProAut").FirstOrDefault().Value : null;
+                        DGIResponse.dProtAut = xml.Root.Descendants("{" + url + "}dProtAut").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dProtAut").FirstOrDefault().Value : null;
                         DGIResponse.dDigVal = xml.Root.Descendants("{" + url + "}dDigVal").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dDigVal").FirstOrDefault().Value : null;
                         DGIResponse.afiliadoFE = xml.Root.Descendants("{" + url + "}iAfilFE").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}iAfilFE").FirstOrDefault().Value : null;
                         DGIResponse.dProtConsLote = xml.Root.Descendants("{" + url + "}dProtConsLote").FirstOrDefault() != null ? xml.Root.Descendants("{" + url + "}dProtConsLote").FirstOrDefault().Value : null;
